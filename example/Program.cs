@@ -17,14 +17,15 @@ public static class Game
     public static void Main(string[] args)
     {
         Start(args.Length > 0 ? args[0] : "Level", "PlayerPrefs.txt", "Player.log");
+        PlayerLoop.Frame();
         Console.WriteLine(Status());
         string line;
         while ((line = Console.ReadLine()) != null) Console.WriteLine(Do(line));
     }
 
     /// <summary>
-    /// Starts a scene afresh. The prefs file (if any) is read first, then the given key=value prefs
-    /// are set.
+    /// Loads a scene afresh; its first frame is the caller's. The prefs file (if any) is read first,
+    /// then the given key=value prefs are set.
     /// </summary>
     public static void Start(string scene, string prefsFile = null, string logFile = null, params string[] prefs)
     {
@@ -35,7 +36,6 @@ public static class Game
         foreach (var pref in prefs) PlayerPrefs.SetString(pref.Split('=')[0], pref.Split('=')[1]);
         Scenes.Register();
         SceneManager.LoadScene(scene);
-        PlayerLoop.Frame();
     }
 
     static float Number(string text) => float.Parse(text, CultureInfo.InvariantCulture);

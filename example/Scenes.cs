@@ -106,7 +106,7 @@ public static class Scenes
         train.CartTransforms = Many(6, i => train.Carts[i].transform);
         train.TrainAnimations = Many(2, i => With<Animation>("Wheels " + i, root).gameObject);
         train.TrainAnimations[1].AddComponent<Animator>();
-        train.BottomSteam = Make("BottomSteam", root).transform;
+        train.BottomSteam = Make("BottomSteam", root, active: false).transform;
 
         var doubles = With<DoubleEngineController>("DoubleEngines", root);
         doubles.trainController = train;
@@ -137,23 +137,23 @@ public static class Scenes
         var opposite = Train("Opposite Train", "Untagged", true, track, 500, info, "Untagged");
 
         // Cameras: AllCameras 0..7, the inside camera of each engine, an orbit and a follow camera.
-        var main = With<Camera>("Main Camera", root);
+        var main = With<Camera>("Main", root);
         var orbit = main.gameObject.AddComponent<BetterMouseOrbit>();
         orbit.target = root;
         train.CameraMain = main;
-        train.FrontCamera = With<Camera>("Front Camera", root, active: false);
-        train.TopCamera = With<Camera>("Top Camera", root, active: false);
-        train.CameraRear = With<Camera>("Rear Camera", root, active: false);
-        train.GroundCamera = With<Camera>("Ground Camera", null, active: false);
-        train.StationCamera1 = With<Camera>("Station Camera", null, active: false);
-        var follow = With<Camera>("Follow Camera", null, active: false);
+        train.FrontCamera = With<Camera>("Front", root, active: false);
+        train.TopCamera = With<Camera>("Top", root, active: false);
+        train.CameraRear = With<Camera>("Rear", root, active: false);
+        train.GroundCamera = With<Camera>("Ground", null, active: false);
+        train.StationCamera1 = With<Camera>("Station", null, active: false);
+        var follow = With<Camera>("Follow", null, active: false);
         follow.transform.position = new Vector3(60, 100, -50);
         var followCamera = follow.gameObject.AddComponent<FollowCamera>();
         followCamera.target = root;
         followCamera.startingPosition = Make("Follow Start").transform;
         followCamera.startingPosition.position = new Vector3(0, -100, 0);
-        train.AllCameras = new[] { main, train.FrontCamera, train.TopCamera, train.CameraRear, train.GroundCamera, train.StationCamera1, follow, With<Camera>("Side Camera", root, active: false) };
-        train.InsideCameras = Many(12, i => With<Camera>("Inside Camera " + i, root, active: false));
+        train.AllCameras = new[] { main, train.FrontCamera, train.TopCamera, train.CameraRear, train.GroundCamera, train.StationCamera1, follow, With<Camera>("Side", root, active: false) };
+        train.InsideCameras = Many(12, i => With<Camera>("Inside" + i, root, active: false));
         train.AllCabs = Make("Cabs", root).transform;
         for (int i = 0; i < 12; i++) Make("Cab " + i, train.AllCabs);
 
@@ -193,8 +193,8 @@ public static class Scenes
         var gui = With<GUIController>("GUI");
         gui.Train = train;
         gui.MyCanvas = With<Canvas>("Canvas", gui.transform).gameObject;
-        gui.MyCanvasNew = With<Canvas>("Canvas New", gui.transform).gameObject;
-        gui.MyCanvasShared = With<Canvas>("Canvas Shared", gui.transform).gameObject;
+        gui.MyCanvasNew = With<Canvas>("CanvasNew", gui.transform).gameObject;
+        gui.MyCanvasShared = With<Canvas>("CanvasShared", gui.transform).gameObject;
         var shared = gui.MyCanvasShared.transform;
         gui.WeatherText = With<Text>("Weather Text", shared);
         gui.LightsText = With<Text>("Lights Text", shared);

@@ -979,9 +979,11 @@ public class GUIController : MonoBehaviour
 
 		}
 
-		// The cast truncates toward zero: 12.7 becomes 12 and -12.7 becomes -12. Only the sign is
-		// used by StartTrain; 0 resumes nothing.
+		// The cast truncates toward zero: 12.7 becomes 12 and -12.7 becomes -12. StartTrain moves
+		// the slider back to it; the slider goes to 0 so Update does not speed the train up again.
 		StopSpeed = (int)SpeedSlider.value;
+
+		SpeedSlider.value = 0f;
 
 		BreakesAdjusted = true;
 
@@ -1013,6 +1015,8 @@ public class GUIController : MonoBehaviour
 		}
 
 		BreakesAdjusted = true;
+
+		SpeedSlider.value = StopSpeed;
 
 		if (StopSpeed > 0)
 		{

@@ -848,6 +848,8 @@ public class TrainController : MonoBehaviour
 
         AdjustAnimationSpeed();
 
+        CartSpacer();
+
         if (!IsOppositeTrain)
         {
             ToggleInterfaceButtons();

@@ -30,6 +30,7 @@ namespace UnityEngine
             foreach (var g in GameObject.all.ToList()) Object.DestroyImmediate(g);
             destroys.Clear();
             routines.Clear();
+            exceptions.Clear();
             frames = fixedSteps = 0;
             Time.time = 0;
             Input.Reset();
