@@ -50,8 +50,9 @@ public static class Game
             {
                 case "key": Input.KeyDown(words[1]); break;
                 case "hold":
+                    // Held from the frame it goes down to the frame that many seconds later.
                     Input.Hold(words[1], true);
-                    PlayerLoop.Run(Number(words[2]));
+                    PlayerLoop.Run(Number(words[2]) + 1 / 60f);
                     Input.Hold(words[1], false);
                     return Status();
                 case "axis": Input.SetAxis(string.Join(" ", words, 1, words.Length - 2), Number(words[^1])); break;

@@ -10,6 +10,7 @@ public static class Play
 {
     public static TrainController Train => GameObject.FindGameObjectWithTag("Player").GetComponent<TrainController>();
     public static GUIController Gui => Game.Find<GUIController>();
+    public static TrainController Opposite => Object.FindObjectsOfType(typeof(TrainController)).Cast<TrainController>().SingleOrDefault(t => t.IsOppositeTrain);
     public static SoundManager Sound => Train.MySoundManager[Train.SelectedEngine];
 
     /// <summary>A fresh scene with fresh prefs and script statics; its first frame is run unless told not to.</summary>
