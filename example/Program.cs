@@ -66,7 +66,7 @@ public static class Game
                 default: return Usage;
             }
         }
-        catch (Exception e) when (e is IndexOutOfRangeException || e is FormatException || e is NullReferenceException)
+        catch (Exception e) when (e is IndexOutOfRangeException || e is FormatException || e is NullReferenceException || e is InvalidOperationException)
         {
             return Usage;
         }
