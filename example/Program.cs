@@ -16,6 +16,7 @@ public static class Game
 
     public static void Main(string[] args)
     {
+        System.IO.File.Delete("Player.log");
         Start(args.Length > 0 ? args[0] : "Level", "PlayerPrefs.txt", "Player.log");
         PlayerLoop.Frame();
         Console.WriteLine(Status());
