@@ -120,7 +120,6 @@ namespace UnityEngine
         }
 
         public T GetComponent<T>() => components.OfType<T>().FirstOrDefault();
-        public T[] GetComponents<T>() => components.OfType<T>().ToArray();
         public T GetComponentInChildren<T>() => GetComponentsInChildren<T>().FirstOrDefault();
         public T[] GetComponentsInChildren<T>() => Tree(false).SelectMany(g => g.components.OfType<T>()).ToArray();
         public Component[] GetComponentsInChildren(Type type) => Tree(false).SelectMany(g => g.components).Where(type.IsInstanceOfType).ToArray();
@@ -180,7 +179,7 @@ namespace UnityEngine
         }
 
         public int childCount => children.Count;
-        public Vector3 eulerAngles { get => rotation.eulerAngles; set => rotation = Quaternion.Euler(value); }
+        public Vector3 eulerAngles => rotation.eulerAngles;
         public Vector3 forward => rotation * Vector3.forward;
         public void Rotate(Vector3 eulers) => rotation = rotation * Quaternion.Euler(eulers);
         public IEnumerator GetEnumerator() => children.ToList().GetEnumerator();
