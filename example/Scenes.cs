@@ -179,7 +179,6 @@ public static class Scenes
             sound.PitchSpeed = i == 11;
             return sound;
         });
-        train.audioBreak = train.MySoundManager[0].HornSoundSource;
 
         crash.SplineCurvy = train.SplineCurvy;
         crash.Car0 = train.Carts[0].gameObject;
@@ -226,7 +225,6 @@ public static class Scenes
         gui.FogDayColor = new Color(0.7f, 0.7f, 0.75f);
         gui.FogNightColor = new Color(0.05f, 0.05f, 0.1f);
         gui.Rain = Make("Rain", null, active: false).transform;
-        train.Rain = gui.Rain;
         gui.RainObjects = Many(2, i => Make("Rain Effect " + i));
         gui.Wipers = Many(2, i => Make("Wiper " + i, root));
         gui.SpotLights = Many(2, i => With<Light>("Spot Light " + i, null, active: false));

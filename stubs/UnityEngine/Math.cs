@@ -89,7 +89,6 @@ namespace UnityEngine
         public const float Deg2Rad = MathF.PI / 180, Rad2Deg = 180 / MathF.PI;
         public static float Clamp(float value, float min, float max) => value < min ? min : value > max ? max : value;
         public static float Lerp(float a, float b, float t) => a + (b - a) * Clamp(t, 0, 1);
-        public static int Max(int a, int b) => Math.Max(a, b);
     }
 
     public struct Rect

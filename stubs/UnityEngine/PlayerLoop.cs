@@ -48,7 +48,7 @@ namespace UnityEngine
 
         public static void Run(float seconds)
         {
-            for (int i = 0; i < Mathf.Max(1, (int)System.Math.Round(seconds * 60)); i++) Frame();
+            for (int i = 0; i < System.Math.Max(1, (int)System.Math.Round(seconds * 60)); i++) Frame();
         }
 
         public static void Frame()
