@@ -542,6 +542,10 @@ public class GUIController : MonoBehaviour
 			else if (RenderSettings.skybox == nightMaterial)
 			{
 				Day();
+
+				RenderSettings.skybox = dayMaterial;
+
+				RenderSettings.fog = false;
 			}
 
 		}

@@ -16,17 +16,22 @@ public class WorldTests
     public void WeatherCyclesThroughRainNightAndBack()
     {
         Level();
-        foreach (var step in new[] {
+        var steps = new[] {
             "Rain Rain fog=True rain=True sun=True spots=False effects=True wipers=True night=False True",
             "Night Night fog=True rain=False sun=False spots=True effects=False wipers=False night=True False",
             "Rain Night fog=True rain=True sun=False spots=True effects=True wipers=True night=True True",
-            "Day Day fog=False rain=False sun=True spots=False effects=False wipers=False night=False False" })
+            "Day Day fog=False rain=False sun=True spots=False effects=False wipers=False night=False False" };
+        foreach (var step in steps)
         {
             Do("ui GUIController.ToggleWeather");
             Assert.Equal(step, Weather);
         }
         Assert.Contains("weather=Night sky=Night", Do("key N"));
         Assert.Equal(2, LightsOn);
+        Do("key N");
+        Assert.Equal(steps[3], Weather);
+        Assert.Equal(0, LightsOn);
+        Assert.Contains("weather=Rain sky=Rain", Do("ui GUIController.ToggleWeather"));
     }
 
     [Fact]
