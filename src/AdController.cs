@@ -113,7 +113,8 @@ public class AdController : MonoBehaviour
         Debug.Log("Load Next Level");
         if (interstitial != null)
         {
-            if (interstitial.IsLoaded())
+            // A shown ad is no longer loaded, but it is still released.
+            if (interstitial.IsLoaded() || ShownAd)
             {
                 interstitial.Destroy();
             }

@@ -143,14 +143,14 @@ public class CrashHandler : MonoBehaviour
     }
 
     /// <summary>
-    /// Adds a BoxCollider to every renderer under parent, skipping particle objects, and recurses
-    /// through all children.
+    /// Adds a BoxCollider to every renderer under parent that has none yet, skipping particle objects,
+    /// and recurses through all children.
     /// </summary>
     void TraverseHierarchy(Transform parent)
     {
         if (parent.gameObject.GetComponent<MeshRenderer>() != null || parent.gameObject.GetComponent<SkinnedMeshRenderer>() != null)
         {
-            if(parent.gameObject.GetComponent<ParticleSystem>() == null)
+            if(parent.gameObject.GetComponent<ParticleSystem>() == null && parent.gameObject.GetComponent<BoxCollider>() == null)
             {
                 parent.gameObject.AddComponent<BoxCollider>();
             }

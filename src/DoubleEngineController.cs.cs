@@ -90,6 +90,11 @@ public class DoubleEngineController : MonoBehaviour
                     DoubleEngineButton.gameObject.SetActive(true);
                     NewDoubleEngineButton.gameObject.SetActive(true);
                 }
+                else
+                {
+                    DoubleEngineButton.gameObject.SetActive(false);
+                    NewDoubleEngineButton.gameObject.SetActive(false);
+                }
                 
             }
             else
@@ -100,11 +105,11 @@ public class DoubleEngineController : MonoBehaviour
         }
         else
         {
-            // The opposite train copies the master's state every frame, so its own buttons are
-            // never changed.
+            // The opposite train follows the master's state, switching only when it differs, so its
+            // own buttons are never changed.
             if(MasterDoubleEngineController != null)
             {
-                if (MasterDoubleEngineController.DoubleEngineEnabled)
+                if (MasterDoubleEngineController.DoubleEngineEnabled && !DoubleEngineEnabled)
                 {
                     TurnOnDoubleEngine();
                 }

@@ -473,14 +473,13 @@ public class GUIController : MonoBehaviour
 		if (Input.GetMouseButtonDown(0))
 		{
 
-			// Only clicks and positive axis values above 0.1 count as activity. Moving the mouse
-			// left or down does not keep the interface visible.
+			// Clicks and axis values beyond 0.1 either way count as activity.
 			IngoreGUIOff = true;
 
 			GUIOn = true;
 
 		}
-		else if (Input.GetAxis("Mouse X") > 0.1f)
+		else if (Mathf.Abs(Input.GetAxis("Mouse X")) > 0.1f)
 		{
 
 			IngoreGUIOff = true;
@@ -488,7 +487,7 @@ public class GUIController : MonoBehaviour
 			GUIOn = true;
 
 		}
-		else if (Input.GetAxis("Mouse Y") > 0.1f)
+		else if (Mathf.Abs(Input.GetAxis("Mouse Y")) > 0.1f)
 		{
 
 			IngoreGUIOff = true;
@@ -496,7 +495,7 @@ public class GUIController : MonoBehaviour
 			GUIOn = true;
 
 		}
-		else if (Input.GetAxis("Horizontal") > 0.1f)
+		else if (Mathf.Abs(Input.GetAxis("Horizontal")) > 0.1f)
 		{
 
 			IngoreGUIOff = true;
@@ -504,7 +503,7 @@ public class GUIController : MonoBehaviour
 			GUIOn = true;
 
 		}
-		else if (Input.GetAxis("Vertical") > 0.1f)
+		else if (Mathf.Abs(Input.GetAxis("Vertical")) > 0.1f)
 		{
 
 			IngoreGUIOff = true;
@@ -566,8 +565,8 @@ public class GUIController : MonoBehaviour
 
 		CaptureKeyboard();
 
-		// The controller is polled every 0.1 s. GetButton reads held state, so holding a button
-		// repeats its action up to ten times a second.
+		// The controller is polled every 0.1 s. GetButton reads held state, so holding a speed, horn,
+		// bell or menu button repeats its action up to ten times a second; toggles act once a press.
 		if (ControllerWaiting == false)
 		{
 
@@ -578,6 +577,27 @@ public class GUIController : MonoBehaviour
 	}
 
 	bool ControllerWaiting;
+
+	HashSet<string> ControlsHeld = new HashSet<string>();
+
+	/// <summary>
+	/// True on the first poll that finds the control held, then not again until a poll finds it released.
+	/// </summary>
+	bool ControlPressed(string control, bool held)
+	{
+
+		if (held == false)
+		{
+
+			ControlsHeld.Remove(control);
+
+			return false;
+
+		}
+
+		return ControlsHeld.Add(control);
+
+	}
 
 	IEnumerator SlowCaptureController()
 	{
@@ -596,14 +616,14 @@ public class GUIController : MonoBehaviour
 	void CaptureController()
 	{
 
-		if (Input.GetButton("Fire1"))
+		if (ControlPressed("Fire1", Input.GetButton("Fire1")))
 		{
 
 			ChangeEngine();
 
 		}
 
-		if (Input.GetButton("Fire2"))
+		if (ControlPressed("Fire2", Input.GetButton("Fire2")))
 		{
 
 			ChangeCars();
@@ -652,22 +672,22 @@ public class GUIController : MonoBehaviour
 
 		}
 
-		if (Input.GetButton("Fire9"))
+		if (ControlPressed("Fire9", Input.GetButton("Fire9")))
 		{
 
 			Breaks();
 
 		}
 
-		// Stick deflection past ±0.5 acts like a held button and repeats on every poll.
-		if (Input.GetAxis("Vertical3") > .5f)
+		// Stick deflection past ±0.5 acts like a button press: once, until the stick comes back.
+		if (ControlPressed("Vertical3+", Input.GetAxis("Vertical3") > .5f))
 		{
 
 			ChangeCamera();
 
 		}
 
-		if (Input.GetAxis("Vertical3") < -.5f)
+		if (ControlPressed("Vertical3-", Input.GetAxis("Vertical3") < -.5f))
 		{
 
 			ToggleWeather();
@@ -675,7 +695,7 @@ public class GUIController : MonoBehaviour
 
 		}
 
-		if (Input.GetAxis("Horizontal3") < -.5f)
+		if (ControlPressed("Horizontal3-", Input.GetAxis("Horizontal3") < -.5f))
 		{
 
 			ToggleLights();
@@ -985,7 +1005,13 @@ public class GUIController : MonoBehaviour
 
 		// The cast truncates toward zero: 12.7 becomes 12 and -12.7 becomes -12. StartTrain moves
 		// the slider back to it; the slider goes to 0 so Update does not speed the train up again.
-		StopSpeed = (int)SpeedSlider.value;
+		// A slider already at 0 (a stop still slowing the train) keeps the saved speed.
+		if (SpeedSlider.value != 0f)
+		{
+
+			StopSpeed = (int)SpeedSlider.value;
+
+		}
 
 		SpeedSlider.value = 0f;
 
@@ -1052,7 +1078,12 @@ public class GUIController : MonoBehaviour
 			if (Train.SplineCurvy.Speed != 0f)
 			{
 
-				StopSpeed = (int)SpeedSlider.value;
+				if (SpeedSlider.value != 0f)
+				{
+
+					StopSpeed = (int)SpeedSlider.value;
+
+				}
 
 				BreaksOn = true;
 

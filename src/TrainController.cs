@@ -206,7 +206,11 @@ public class TrainController : MonoBehaviour
 
       Debug.Log("Stop Train");
 
-      // Forward motion brakes toward 0, and reverse motion is pushed back up toward 0.
+      // Ends a StartTrain still speeding up.
+      StopAllCoroutines();
+
+      // Forward motion brakes toward 0, and reverse motion is pushed back up toward 0. The guard
+      // stays set until the braking coroutine ends.
       if (SplineCurvy.Speed > 0)
       {
           StartCoroutine(SlowerBreaksWait());
@@ -215,8 +219,10 @@ public class TrainController : MonoBehaviour
       {
           StartCoroutine(FasterWait());
       }
-
-      BreakesAdjusted = false;
+      else
+      {
+          BreakesAdjusted = false;
+      }
     }
 
     public void StartTrain()
@@ -229,15 +235,15 @@ public class TrainController : MonoBehaviour
       BreakesAdjusted = true;
 
       // StopSpeed only changes when StopTrain runs. Before then it holds its initial value of 5,
-      // so StartTrain speeds up.
+      // so StartTrain speeds up. The train goes back to StopSpeed.
       if (StopSpeed > 0)
       {
-          StartCoroutine(FasterWait());
+          StartCoroutine(FasterWait(StopSpeed));
       }
       else if (StopSpeed < 0)
       {
 
-          StartCoroutine(SlowerWait());
+          StartCoroutine(SlowerWait(StopSpeed));
       }
 
       BreakesAdjusted = false;
@@ -254,15 +260,16 @@ public class TrainController : MonoBehaviour
             yield return new WaitForSeconds(0.2f);
             GoSlower();
         }
+        BreakesAdjusted = false;
     }
 
 
     /// <summary>
-    /// Same as SlowerBreaksWait but with a 0.25 s step.
+    /// Removes 2 speed every 0.25 s until speed is no longer above target (0 unless given).
     /// </summary>
-    public IEnumerator SlowerWait()
+    public IEnumerator SlowerWait(float target = 0)
     {
-        while (SplineCurvy.Speed > 0)
+        while (SplineCurvy.Speed > target)
         {
             yield return new WaitForSeconds(0.25f);
             GoSlower();
@@ -270,15 +277,16 @@ public class TrainController : MonoBehaviour
     }
 
     /// <summary>
-    /// Adds 2 speed every 0.25 s while reversing, until speed is no longer negative.
+    /// Adds 2 speed every 0.25 s until speed is no longer below target (0 unless given).
     /// </summary>
-    public IEnumerator FasterWait()
+    public IEnumerator FasterWait(float target = 0)
     {
-        while (SplineCurvy.Speed < 0)
+        while (SplineCurvy.Speed < target)
         {
             yield return new WaitForSeconds(0.25f);
             GoFaster();
         }
+        BreakesAdjusted = false;
     }
 
     public void ToggleInterfaceButtons()
@@ -785,6 +793,9 @@ public class TrainController : MonoBehaviour
     {
         if (!IsOppositeTrain)
         {
+            // Read before HideCabs turns the front camera off.
+            bool FrontOn = !Subway && FrontCamera.gameObject.activeInHierarchy;
+
             HideCabs();
             ToggleInsiteCabView(false);
 
@@ -797,7 +808,7 @@ public class TrainController : MonoBehaviour
             // camera.
             if (!Subway || !FrontCamera.gameObject.activeInHierarchy)
             {
-                if (FrontCamera.gameObject.activeInHierarchy)
+                if (FrontOn)
                 {
                     if (CameraMain != null)
                     {

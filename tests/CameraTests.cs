@@ -18,8 +18,8 @@ public class CameraTests
             Assert.Equal(i % 8, Train.TrainCameraIndex);
             Assert.Equal(new[] { Train.AllCameras[i % 8].name }, Active);
         }
-        Do("axis Vertical3 1", "wait 0.2", "axis Vertical3 0");
-        Assert.Equal(3, Train.TrainCameraIndex);
+        Do("axis Vertical3 1", "wait 0.5", "axis Vertical3 0");
+        Assert.Equal(2, Train.TrainCameraIndex);
         Do("ui GUIController.ResetCamera");
         Assert.Equal(0, Train.TrainCameraIndex);
         Assert.Contains("Main", Active);
@@ -29,13 +29,14 @@ public class CameraTests
     public void CameraViewsSwitchFromTheMainCamera()
     {
         Level();
-        foreach (var (view, camera) in new[] { ("ToggleRearView", "Rear"), ("ToggleGroundView", "Ground"), ("ToggleCoachCabView true", "Inside0"), ("TopCameraView", "Top"), ("FrontCameraView", "Front"), ("FrontCameraView", "Front") })
+        foreach (var (view, camera) in new[] { ("ToggleRearView", "Rear"), ("ToggleGroundView", "Ground"), ("ToggleCoachCabView true", "Inside0"), ("TopCameraView", "Top"), ("FrontCameraView", "Front") })
         {
             Do("ui TrainController." + view);
             Assert.Contains(camera, Active);
             Assert.DoesNotContain("Main", Active);
         }
-        Assert.Equal(new[] { "Front", "Rear" }, Active);
+        Do("ui TrainController.FrontCameraView");
+        Assert.Equal(new[] { "Main", "Rear" }, Active);
         Do("ui TrainController.ToggleInsiteCabView true", "wait 0.1");
         Assert.Equal(new[] { "Inside0", "Rear" }, Active);
         Assert.Equal(1, AudioListener.volume);

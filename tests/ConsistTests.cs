@@ -22,7 +22,7 @@ public class ConsistTests
         Assert.Equal(7, Train.TrainCameraIndex);
         Assert.True(Train.AllCameras[7].gameObject.activeSelf);
         foreach (var key in new[] { "S", "UpArrow", "DownArrow" }) Do("key " + key);
-        Do("hold Fire1 0.1", "key W", "key W", "key W");
+        Do("hold Fire1 0.5", "key W", "key W", "key W");
         Assert.Equal(new[] { 8 }, Shown(Train.Engines));
         Assert.Equal(new[] { 0 }, Shown(Train.Tenders));
         Assert.Equal(new[] { 0 }, Shown(Train.Cars));

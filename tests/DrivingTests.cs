@@ -65,6 +65,7 @@ public class DrivingTests
         Assert.Contains("slider=0 ", status);
         Assert.Contains("sparks=on", status);
         Assert.Contains("oneshots=Breaks", status);
+        Do("wait 1", "ui GUIController.Breaks");
         Assert.Contains("speed=0 slider=0", Do("wait 5"));
         Assert.Contains("sparks=off", Do("wait 0.1"));
         Assert.Contains("slider=30", Do("ui GUIController.Breaks"));
@@ -77,9 +78,14 @@ public class DrivingTests
         Level();
         Do("slider 30", "wait 4");
         Assert.Contains("speed=30 slider=0", Do("key space"));
-        Assert.Contains("speed=0 slider=0", Do("wait 5"));
+        Assert.Contains("speed=0 slider=0", Do("wait 1", "key space", "wait 5"));
         Assert.Contains("speed=0 slider=30", Do("key space"));
         Assert.Contains("speed=30 slider=30", Do("wait 5"));
+
+        // Without the slider the train stops and starts itself.
+        Gui.enabled = false;
+        Assert.Contains("speed=0 ", Do("ui TrainController.StopTrain", "wait 4"));
+        Assert.Contains("speed=30 ", Do("ui TrainController.StartTrain", "wait 5"));
     }
 
     [Fact]

@@ -87,6 +87,7 @@ namespace UnityEngine
     public static class Mathf
     {
         public const float Deg2Rad = MathF.PI / 180, Rad2Deg = 180 / MathF.PI;
+        public static float Abs(float value) => Math.Abs(value);
         public static float Clamp(float value, float min, float max) => value < min ? min : value > max ? max : value;
         public static float Lerp(float a, float b, float t) => a + (b - a) * Clamp(t, 0, 1);
     }

@@ -158,6 +158,7 @@ namespace UnityEngine
         internal bool awoken, started;
 
         public void StartCoroutine(IEnumerator routine) => PlayerLoop.Step(new PlayerLoop.Routine { owner = this, steps = routine });
+        public void StopAllCoroutines() => PlayerLoop.routines.RemoveAll(r => r.owner == this);
     }
 
     public class Transform : Component, IEnumerable

@@ -20,7 +20,7 @@ namespace UnityEngine
         }
 
         internal static List<(Object target, double due)> destroys = new List<(Object, double)>();
-        static List<Routine> routines = new List<Routine>();
+        internal static List<Routine> routines = new List<Routine>();
         static int frames, fixedSteps;
         internal static bool inFrame;
 
@@ -78,8 +78,7 @@ namespace UnityEngine
             Each("Update");
             foreach (var r in routines.ToList())
             {
-                if (r.frame == frames || r.resume > Time.time + 1e-6) continue;
-                routines.Remove(r);
+                if (r.frame == frames || r.resume > Time.time + 1e-6 || !routines.Remove(r)) continue;
                 Step(r);
             }
             Each("LateUpdate");
