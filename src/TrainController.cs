@@ -974,15 +974,14 @@ public class TrainController : MonoBehaviour
                     CameraMain.gameObject.SetActive(true);
                 }
 
-                UnityEngine.Component[] componentsInChildren = AllCabs.GetComponentsInChildren(typeof(Transform));
-                int i = 0;
-                for (int length = componentsInChildren.Length; i < length; i++)
+                Transform[] componentsInChildren = AllCabs.GetComponentsInChildren<Transform>();
+                for (int i = 0; i < componentsInChildren.Length; i++)
                 {
                     // Hides only leaf objects under AllCabs. The root and intermediate parents
                     // stay active.
-                    if (((Transform)componentsInChildren[i]) != AllCabs.transform && ((Transform)componentsInChildren[i]).childCount == 0)
+                    if (componentsInChildren[i] != AllCabs && componentsInChildren[i].childCount == 0)
                     {
-                        ((Transform)componentsInChildren[i]).gameObject.SetActive(false);
+                        componentsInChildren[i].gameObject.SetActive(false);
                     }
                 }
             } catch(UnityException exp)

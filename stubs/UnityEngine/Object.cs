@@ -122,7 +122,6 @@ namespace UnityEngine
         public T GetComponent<T>() => components.OfType<T>().FirstOrDefault();
         public T GetComponentInChildren<T>() => GetComponentsInChildren<T>().FirstOrDefault();
         public T[] GetComponentsInChildren<T>() => Tree(false).SelectMany(g => g.components.OfType<T>()).ToArray();
-        public Component[] GetComponentsInChildren(Type type) => Tree(false).SelectMany(g => g.components).Where(type.IsInstanceOfType).ToArray();
 
         public T GetComponentInParent<T>()
         {
@@ -144,7 +143,6 @@ namespace UnityEngine
         public T GetComponent<T>() => gameObject.GetComponent<T>();
         public T GetComponentInChildren<T>() => gameObject.GetComponentInChildren<T>();
         public T[] GetComponentsInChildren<T>() => gameObject.GetComponentsInChildren<T>();
-        public Component[] GetComponentsInChildren(Type type) => gameObject.GetComponentsInChildren(type);
         public T GetComponentInParent<T>() => gameObject.GetComponentInParent<T>();
     }
 
