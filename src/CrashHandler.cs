@@ -82,7 +82,7 @@ public class CrashHandler : MonoBehaviour
         SplineCurvy.Speed = 0f;
        
         gameObject.AddComponent<Rigidbody>();
-        GetComponent<Rigidbody>().AddForce(GetComponent<Rigidbody>().transform.forward * 400);
+        GetComponent<Rigidbody>().AddForce(transform.forward * 400);
         // Crash only runs while not crashed, so each crash is counted once.
         if (!Crashed)
         {
@@ -95,13 +95,13 @@ public class CrashHandler : MonoBehaviour
         CarsWalker = GameObject.FindGameObjectsWithTag("Cars");
         foreach (GameObject car in CarsWalker)
         {
-            TraverseHierarchy(car.gameObject.transform.transform);
+            TraverseHierarchy(car.transform);
 
 
             // Each car gets its own body and the same 400 push as the engine, and its spline
             // walker is stopped so it does not pull the car back.
-            car.gameObject.AddComponent<Rigidbody>();
-            car.gameObject.transform.GetComponent<Rigidbody>().AddForce(car.gameObject.transform.forward * 400);
+            car.AddComponent<Rigidbody>();
+            car.GetComponent<Rigidbody>().AddForce(car.transform.forward * 400);
 
             car.GetComponent<SplineWalkerDistance>().enabled = false;
         }
@@ -132,7 +132,7 @@ public class CrashHandler : MonoBehaviour
             {
                 car.GetComponent<SplineWalkerDistance>().enabled = true;
                 car.GetComponent<SplineWalkerDistance>().Speed = 1;
-                Destroy(car.gameObject.GetComponent<Rigidbody>());
+                Destroy(car.GetComponent<Rigidbody>());
 
             }
             Crashed = false;

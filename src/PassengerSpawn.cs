@@ -153,27 +153,27 @@ public class PassengerSpawn : MonoBehaviour {
 		if (Random1 == 1)
 		{
 
-			Passenger = Instantiate(PassengerPrefab.gameObject, CloseToDoor, transform.rotation) as GameObject;
+			Passenger = Instantiate(PassengerPrefab, CloseToDoor, transform.rotation);
 
 		} else if (Random1 == 2){
 
-			Passenger = Instantiate(Passenger2Prefab.gameObject, CloseToDoor, transform.rotation) as GameObject;
+			Passenger = Instantiate(Passenger2Prefab, CloseToDoor, transform.rotation);
 
 		} else if (Random1 == 3){
 
-			Passenger = Instantiate(Passenger3Prefab.gameObject, CloseToDoor, transform.rotation) as GameObject;
+			Passenger = Instantiate(Passenger3Prefab, CloseToDoor, transform.rotation);
 
 		} else if (Random1 == 4){
 
-			Passenger = Instantiate(Passenger4Prefab.gameObject, CloseToDoor, transform.rotation) as GameObject;
+			Passenger = Instantiate(Passenger4Prefab, CloseToDoor, transform.rotation);
 
 		} else if (Random1 == 5){
 
-			Passenger = Instantiate(Passenger5Prefab.gameObject, CloseToDoor, transform.rotation) as GameObject;
+			Passenger = Instantiate(Passenger5Prefab, CloseToDoor, transform.rotation);
 
 		} else {
 
-			Passenger = Instantiate(Passenger6Prefab.gameObject, CloseToDoor, transform.rotation) as GameObject;
+			Passenger = Instantiate(Passenger6Prefab, CloseToDoor, transform.rotation);
 
 		}
 
