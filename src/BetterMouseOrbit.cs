@@ -75,18 +75,18 @@ public class BetterMouseOrbit : MonoBehaviour {
 
             if (Screen.width > 1200)
             {
-                l_px = l_Rect.x + ((88)) + 4f;
+                l_px = l_Rect.x + 88 + 4f;
                 l_py = 60;
             }
             else if (Screen.width >= 800)
             {
-                l_px = l_Rect.x + ((44)) + (2);
+                l_px = l_Rect.x + 44 + 2;
                 l_py = 60;
             }
 
             else
             {
-                l_px = l_Rect.x + ((23));
+                l_px = l_Rect.x + 23;
                 l_py = 30;
             }
             // Integer division: a sixth of each screen side less 20 px. For example, 1920x1080
@@ -112,20 +112,20 @@ public class BetterMouseOrbit : MonoBehaviour {
             float l_wyy = Screen.height - (l_wy);
             // Pointers in the left strip, the right strip of width l_wx/2, or the top or bottom
             // band of height l_wy do not rotate. Only the central area orbits.
-            if ((l_Pos.x < l_px))
+            if (l_Pos.x < l_px)
             {
                 
             }
-            else if ((l_Pos.x > l_wxx))
+            else if (l_Pos.x > l_wxx)
             {
                
             }
 
-            else if ((l_Pos.y < Screen.height - l_wyy))
+            else if (l_Pos.y < Screen.height - l_wyy)
             {
                 
             }
-            else if ((l_Pos.y > Screen.height - l_py))
+            else if (l_Pos.y > Screen.height - l_py)
             {
                
             }
@@ -141,23 +141,23 @@ public class BetterMouseOrbit : MonoBehaviour {
                             // Yaw speed scales with distance, so a drag of the same length turns
                             // further when zoomed out. Pitch does not scale. Touch uses 0.01 per
                             // pixel; mouse and joystick use 0.02.
-                            x += (touch.deltaPosition.x * (xSpeed) * distance) * 0.01f;
-                            y -= touch.deltaPosition.y * (ySpeed) * 0.01f;
+                            x += touch.deltaPosition.x * xSpeed * distance * 0.01f;
+                            y -= touch.deltaPosition.y * ySpeed * 0.01f;
                         }
                         isDragging = true;
                     }
                 }
                 else if (Input.touchCount == 0)
                 {
-                    x += (Input.GetAxis("Mouse X") * (xSpeed) * distance) * 0.02f;
-                    y -= (Input.GetAxis("Mouse Y") * (ySpeed)) * 0.02f;
+                    x += Input.GetAxis("Mouse X") * xSpeed * distance * 0.02f;
+                    y -= Input.GetAxis("Mouse Y") * ySpeed * 0.02f;
                 }
             }
 
             if (Input.GetJoystickNames().Length > 0)
             {
-                x += ((Input.GetAxis("Horizontal") * xSpeed) * distance) * 0.02f;
-                y -= (Input.GetAxis("Vertical") * ySpeed) * 0.02f;
+                x += Input.GetAxis("Horizontal") * xSpeed * distance * 0.02f;
+                y -= Input.GetAxis("Vertical") * ySpeed * 0.02f;
             }
             y = ClampAngle(y, yMinLimit, yMaxLimit);
 
