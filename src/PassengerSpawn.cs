@@ -146,28 +146,28 @@ public class PassengerSpawn : MonoBehaviour {
 		Vector3 CloseToDoor = new Vector3(transform.position.x, transform.position.y + .4f, transform.position.z);
 
 		// The upper bound is exclusive, giving 1..6, one per prefab.
-		int Random1 = Random.Range(1, 7);
+		int PassengerType = Random.Range(1, 7);
 
 		GameObject Passenger;
 
-		if (Random1 == 1)
+		if (PassengerType == 1)
 		{
 
 			Passenger = Instantiate(PassengerPrefab, CloseToDoor, transform.rotation);
 
-		} else if (Random1 == 2){
+		} else if (PassengerType == 2){
 
 			Passenger = Instantiate(Passenger2Prefab, CloseToDoor, transform.rotation);
 
-		} else if (Random1 == 3){
+		} else if (PassengerType == 3){
 
 			Passenger = Instantiate(Passenger3Prefab, CloseToDoor, transform.rotation);
 
-		} else if (Random1 == 4){
+		} else if (PassengerType == 4){
 
 			Passenger = Instantiate(Passenger4Prefab, CloseToDoor, transform.rotation);
 
-		} else if (Random1 == 5){
+		} else if (PassengerType == 5){
 
 			Passenger = Instantiate(Passenger5Prefab, CloseToDoor, transform.rotation);
 

@@ -237,10 +237,10 @@ public class SoundManager : MonoBehaviour
             }
         }
 
-        float k = topSpeed * 0.21f;
-        float l = topSpeed * 0.42f;
-        float m = topSpeed * 0.63f;
-        float n = topSpeed * 0.84f;
+        float SlowLimit = topSpeed * 0.21f;
+        float MediumLimit = topSpeed * 0.42f;
+        float FastLimit = topSpeed * 0.63f;
+        float VeryFastLimit = topSpeed * 0.84f;
 
         if (speed == 0)
         {
@@ -267,7 +267,7 @@ public class SoundManager : MonoBehaviour
 
             // Band edges are exclusive, so a speed exactly at 21% of topSpeed falls into the next
             // band up.
-            if (speed < k && speed > -k)
+            if (speed < SlowLimit && speed > -SlowLimit)
             {
                 if (GetComponent<AudioSource>().clip == SlowSound)
                 {
@@ -277,7 +277,7 @@ public class SoundManager : MonoBehaviour
                 GetComponent<AudioSource>().clip = SlowSound;
                 GetComponent<AudioSource>().Play();
             }
-            else if (speed < l && speed > -l)
+            else if (speed < MediumLimit && speed > -MediumLimit)
             {
                 if (GetComponent<AudioSource>().clip == MediumSound)
                 {
@@ -287,7 +287,7 @@ public class SoundManager : MonoBehaviour
                 GetComponent<AudioSource>().clip = MediumSound;
                 GetComponent<AudioSource>().Play();
             }
-            else if (speed < m && speed > -m)
+            else if (speed < FastLimit && speed > -FastLimit)
             {
                 if (GetComponent<AudioSource>().clip == FastSound)
                 {
@@ -297,7 +297,7 @@ public class SoundManager : MonoBehaviour
                 GetComponent<AudioSource>().clip = FastSound;
                 GetComponent<AudioSource>().Play();
             }
-            else if (speed < n && speed > -n)
+            else if (speed < VeryFastLimit && speed > -VeryFastLimit)
             {
                 if (GetComponent<AudioSource>().clip == VeryFastSound)
                 {

@@ -92,10 +92,10 @@ public class TrainController : MonoBehaviour
 
         if (!IsOppositeTrain)
         {
-            Scene sceneName = SceneManager.GetActiveScene();
+            Scene activeScene = SceneManager.GetActiveScene();
             Analytics.CustomEvent("StartLevel", new System.Collections.Generic.Dictionary<string, object>
                 {
-                    { "Scene", sceneName.name}
+                    { "Scene", activeScene.name}
                 });
         }
 
@@ -164,16 +164,16 @@ public class TrainController : MonoBehaviour
             DistanceTraveled = 0;
         }
 
-        foreach (Transform Ted in Engines)
+        foreach (Transform Engine in Engines)
         {
-            Ted.gameObject.SetActive(false);
+            Engine.gameObject.SetActive(false);
         }
         // SelectedEngine and CarIndex must be valid indexes into Engines and Cars.
         Engines[SelectedEngine].gameObject.SetActive(true);
 
-        foreach (Transform Ted in Cars)
+        foreach (Transform Car in Cars)
         {
-            Ted.gameObject.SetActive(false);
+            Car.gameObject.SetActive(false);
         }
         Cars[CarIndex].gameObject.SetActive(true);
 
@@ -486,11 +486,11 @@ public class TrainController : MonoBehaviour
         }
     }
 
-    public void CartDistance(Transform t1, Transform t2, SplineWalkerDistance c, SplineWalkerDistance t, float max)
+    public void CartDistance(Transform leader, Transform follower, SplineWalkerDistance followerWalker, SplineWalkerDistance leaderWalker, float max)
     {
         // Places the follower a fixed gap behind its leader on the spline. With the leader at 120
         // and max 7.7, the follower goes to 120 - 7.55 = 112.45.
-        c.Distance = t.Distance - (max - 0.15f);
+        followerWalker.Distance = leaderWalker.Distance - (max - 0.15f);
     }
 
     public void CartSpacer()
@@ -926,9 +926,9 @@ public class TrainController : MonoBehaviour
             }
         }
 
-        foreach (Transform Ted in Cars)
+        foreach (Transform Car in Cars)
         {
-            Ted.gameObject.SetActive(false);
+            Car.gameObject.SetActive(false);
         }
         Cars[CarIndex].gameObject.SetActive(true);
     }
@@ -1001,9 +1001,9 @@ public class TrainController : MonoBehaviour
 
     public void ChangeEngines()
     {
-        foreach (Transform Ted in Engines)
+        foreach (Transform Engine in Engines)
         {
-            Ted.gameObject.SetActive(false);
+            Engine.gameObject.SetActive(false);
         }
 
         foreach (Transform tender in Tenders)
