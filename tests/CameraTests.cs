@@ -3,7 +3,7 @@ using UnityEngine;
 using Xunit;
 using static Play;
 
-/// <summary>Jobs 13-17: camera switching, camera views, orbit and follow cameras, GUI hiding.</summary>
+/// <summary>Camera switching, camera views, orbit and follow cameras, GUI hiding.</summary>
 public class CameraTests
 {
     static string[] Active => Object.FindObjectsOfType(typeof(Camera)).Select(c => c.name).OrderBy(n => n).ToArray();

@@ -3,7 +3,7 @@ using UnityEngine;
 using Xunit;
 using static Play;
 
-/// <summary>Jobs 7-12: engines, cars, cart spacing, double engine, opposite train, track width.</summary>
+/// <summary>Engines, cars, cart spacing, double engine, opposite train, track width.</summary>
 public class ConsistTests
 {
     static int[] Shown(Transform[] models) => Enumerable.Range(0, models.Length).Where(i => models[i].gameObject.activeSelf).ToArray();

@@ -4,7 +4,7 @@ using UnityEngine.UI;
 using Xunit;
 using static Play;
 
-/// <summary>Jobs 1-6: slider, speed steps, brakes, space bar, horn and bell, engine sound.</summary>
+/// <summary>Slider, speed steps, brakes, space bar, horn and bell, engine sound.</summary>
 public class DrivingTests
 {
     static Color SliderColor => Gui.SpeedSlider.GetComponentsInChildren<Image>().First(i => i.name == "Fill").color;

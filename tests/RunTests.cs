@@ -6,7 +6,7 @@ using UnityEngine.SceneManagement;
 using Xunit;
 using static Play;
 
-/// <summary>Jobs 24-27: crashes, score and stats, the way back to the menu through an ad, the ad scene.</summary>
+/// <summary>Crashes, score and stats, the way back to the menu through an ad, the ad scene.</summary>
 public class RunTests
 {
     static SplineWalkerDistance[] Walkers => GameObject.FindGameObjectsWithTag("Cars").Select(c => c.GetComponent<SplineWalkerDistance>()).Append(Train.SplineCurvy).ToArray();

@@ -3,7 +3,7 @@ using UnityEngine;
 using Xunit;
 using static Play;
 
-/// <summary>Jobs 18-23: weather, lights, subway, doors, passengers, rail crossing.</summary>
+/// <summary>Weather, lights, subway, doors, passengers, rail crossing.</summary>
 public class WorldTests
 {
     static int LightsOn => GameObject.FindGameObjectsWithTag("TrainLight").Count(l => l.GetComponent<Light>().enabled);
